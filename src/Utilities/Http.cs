@@ -33,8 +33,8 @@ namespace Utilities
             sender.SetRequest(req);
 
             // The response is disposed after GetResponse, so senders must consume the content
-            // inside it.
-            using (HttpResponseMessage res = await Client.SendAsync(req))
+            // inside it. The body is read as it arrives, so a download can report and resume it.
+            using (HttpResponseMessage res = await Client.SendAsync(req, HttpCompletionOption.ResponseHeadersRead))
             {
                 await sender.GetResponse(res);
             }

@@ -22,6 +22,7 @@ namespace Core.Uninstaller
         public override void OnStart()
         {
             header.Wnd = Wnd;
+            langSelector.ItemsSource = AppText.Langs;
             // IndexOf returns -1 when the current language is not in the list, which leaves the
             // selector empty.
             int ind = langSelector.Items.IndexOf(AppText.CurrentLang);

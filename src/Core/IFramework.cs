@@ -1,0 +1,11 @@
+namespace Core
+{
+  /// <summary>
+  /// Среда выполнения, которую установщик ставит, если её нет
+  /// </summary>
+  public interface IFramework
+  {
+    string Text { get; }
+    bool IsInstalled { get; }
+  }
+}

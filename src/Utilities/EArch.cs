@@ -1,0 +1,4 @@
+namespace Utilities
+{
+    public enum EArch { x86, x64 }
+}
