@@ -18,9 +18,8 @@ namespace Utilities
         /// </summary>
         public event Action<int, long> Downloading;
 
-        public long Total { get; private set; }
-        public long Written { get; private set; }
-
+        private long Total;
+        private long Written;
         private Stream stream;
 
         public abstract void SetRequest(HttpRequestMessage req);
