@@ -45,8 +45,8 @@ namespace Core
             try
             {
                 // Any successful start of "java" counts as installed; the exit code and output are
-                // never read.
-                Process.Start("java", "-version");
+                // never read, and the process object is released at once.
+                Process.Start("java", "-version")?.Dispose();
                 return true;
             }
             catch (FileNotFoundException) { }

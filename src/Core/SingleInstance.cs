@@ -67,9 +67,10 @@ namespace Core
             // disposed.
             Handle?.Set();
             // The wait is bounded so a slow nextStartup cannot block shutdown for more than a
-            // second.
-            SignalTask?.Wait(TimeSpan.FromSeconds(1));
-            Handle?.Dispose();
+            // second. A loop still running keeps the handle for its last wait; the finalizer
+            // releases it then.
+            if (SignalTask?.Wait(TimeSpan.FromSeconds(1)) != false)
+                Handle?.Dispose();
             try
             {
                 // Disposing a task that did not finish in time throws; that case is ignored.

@@ -90,6 +90,7 @@ namespace Core
       }
       catch (UnauthorizedAccessException) { }
       catch (DirectoryNotFoundException) { }
+      catch (IOException) { }
     }
   }
 }

@@ -33,10 +33,8 @@ namespace Core
     public void Run(Configuration config)
     {
       foreach (IWorkUnit unit in Units) {
-        try {
-          unit.Run(config);
-        }
-        catch { }
+        // ошибка останавливает список и уходит вызывающему
+        unit.Run(config);
       }
     }
   }

@@ -193,6 +193,11 @@ namespace Setup.Tests
             GlobalParams.PostProcess.Run(config);
 
             Assert.Contains("PUT {\"application:installed\":true}", Reports);
+
+            // a failed step stops the list and reaches the caller
+            var post = new WorkList(new IWorkUnit[] { new ActionUnit(c => throw new IOException("disk")), new ActionUnit(c => c["after"] = "yes") });
+            Assert.Throws<IOException>(() => post.Run(config));
+            Assert.Null(config["after"]);
         }
 
         [Fact]
