@@ -75,7 +75,7 @@ namespace Utilities
 		/// Returns the installed browser whose http ProgId matches the user's choice. Returns null
 		/// if there is no choice, no match, or an error.
 		/// </summary>
-		public static string GetDefautl()
+		public static string GetDefault()
 		{
 			try
 			{

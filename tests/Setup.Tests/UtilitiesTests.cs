@@ -104,7 +104,7 @@ namespace Setup.Tests
                 choice.SetValue("ProgId", progId);
 
             Assert.Equal(progId, Browsers.Installed["Test Browser"]);
-            Assert.Equal("Test Browser", Browsers.GetDefautl());
+            Assert.Equal("Test Browser", Browsers.GetDefault());
         }
 
         [Fact]
