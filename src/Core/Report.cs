@@ -11,7 +11,7 @@ namespace Core
     public class Report : IWorkUnit, ISender
     {
         private readonly Uri Url;
-        private readonly Dictionary<string, Utilities.JSon.Value> Data = new Dictionary<string, Utilities.JSon.Value>();
+        private readonly Dictionary<string, Value> Data = new Dictionary<string, Value>();
 
         public Report(Uri url)
         {
@@ -46,7 +46,7 @@ namespace Core
             req.RequestUri = Url;
             // The report is sent as a PUT whose body is Data serialized as UTF-8 JSON.
             req.Method = HttpMethod.Put;
-            var json = new Utilities.JSon.Value(Data);
+            var json = new Value(Data);
             req.Content = new StringContent(json.ToString(), Encoding.UTF8, "application/json");
         }
         
