@@ -34,8 +34,6 @@ namespace Core
       if (prop.NoMIDEVIO)
         return;
 
-      string txt;
-
       // Запросить конфигурацию с сервера
       try {
         Uri uri = Utils.MakeUri(config["urls.config"], config["ap"]);
@@ -64,7 +62,7 @@ namespace Core
           throw ex;
       }
 
-      txt = config["urls.installer"];
+      string txt = config["urls.installer"];
       if (!string.IsNullOrEmpty(txt))
         config["urls.distr"] = txt;
 

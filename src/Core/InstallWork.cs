@@ -25,8 +25,6 @@ namespace Core
 
     public void Run(Configuration config)
     {
-      string tempDir;
-
       // найти установщик внутри дистрибутива
       try {
         // Есть установочный пакет внутри?
@@ -43,7 +41,7 @@ namespace Core
       }
 
       var uribuild = new UriBuilder(config["urls.distr"]);
-      tempDir = Path.Combine(Path.GetTempPath(), config["name"]);
+      string tempDir = Path.Combine(Path.GetTempPath(), config["name"]);
 
       using (Distributive distr = new Distributive(uribuild.Uri, config["dir.install"], tempDir)) {
         try {

@@ -25,8 +25,7 @@ namespace Core.Uninstaller
             langSelector.ItemsSource = AppText.Langs;
             // IndexOf returns -1 when the current language is not in the list, which leaves the
             // selector empty.
-            int ind = langSelector.Items.IndexOf(AppText.CurrentLang);
-            langSelector.SelectedIndex = ind;
+            langSelector.SelectedIndex = langSelector.Items.IndexOf(AppText.CurrentLang);
         }
 
         private void UninstallButton_Click(object sender, RoutedEventArgs e)
